@@ -2,6 +2,11 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 
+public enum Direction {LEFT, RIGHT, UP, DOWN, UNKNOWN};
+
+// SAFE never goes hunting for other players' trails; MIX does.
+public enum AIStrategy {MIX, SAFE};
+
 public class AIPlayer : Player {
 
 	private int currentTravelIndex;
@@ -43,7 +48,7 @@ public class AIPlayer : Player {
 	/// <summary>
 	/// Clears the route so the next activation replans from the base centre.
 	/// </summary>
-	public void killMyself(){
+	public override void killMyself(){
 		isActive = false;
 		readyForFirstTime = false;
 		previousGp = null;

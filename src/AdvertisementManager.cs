@@ -10,6 +10,8 @@ public class AdvertisementManager : MonoBehaviour
 	public Image image;
 	public GameObject parent;
 	public static AdvertisementManager instance;
+	// The ad server asked for the ad and its pictures.
+	public string adServer = "http://ads-server.example";
 	private string url;
 	private Texture2D adImage;
 	public RawImage miniIcon;
@@ -35,7 +37,7 @@ public class AdvertisementManager : MonoBehaviour
 		platform = "ios";
 #endif
 
-		WWW www = new WWW(Uri.EscapeUriString("http://ads-server.example/?game=59&platform=" + platform));
+		WWW www = new WWW(Uri.EscapeUriString(adServer + "/?game=59&platform=" + platform));
 		yield return www;
 		Debug.Log (www.text);
 		if (string.IsNullOrEmpty(www.error))
@@ -59,7 +61,7 @@ public class AdvertisementManager : MonoBehaviour
 
 			if (!string.IsNullOrEmpty(adData.banner))
 			{
-				WWW picture = new WWW(Uri.EscapeUriString("http://ads-server.example/upload/reklamlar/" + adData.banner));
+				WWW picture = new WWW(Uri.EscapeUriString(adServer + "/upload/reklamlar/" + adData.banner));
 				yield return picture;
 
 				if (string.IsNullOrEmpty(picture.error) && picture.texture != null)
@@ -85,7 +87,7 @@ public class AdvertisementManager : MonoBehaviour
 
 			if (!string.IsNullOrEmpty(adData.icon))
 			{
-				WWW picture = new WWW(Uri.EscapeUriString("http://ads-server.example/upload/reklamlar/" + adData.icon));
+				WWW picture = new WWW(Uri.EscapeUriString(adServer + "/upload/reklamlar/" + adData.icon));
 				yield return picture;
 
 				if (string.IsNullOrEmpty(picture.error) && picture.texture != null)

@@ -7,6 +7,13 @@ using UnityEngine;
 using UnityEngine.UI;
 
 
+public enum MissionType {
+    KillPlayer,
+    StayAlive,
+    StayOnAir,
+    BaseScore
+}
+
 [Serializable]
 public class Mission {
     public MissionType type;
@@ -18,6 +25,9 @@ public class MissionManager : MonoBehaviour {
     public List<Mission> missionList;
 
     public static MissionManager Instance;
+
+    // The time server GetNistTime asks for the date.
+    public static string timeServerUrl = "http://nist.time.gov/actualtime.cgi?lzbc=siqm9b";
 
     public int    lastMissionIndex;
     public string lastMissionCompletedTime;
@@ -165,7 +175,7 @@ public class MissionManager : MonoBehaviour {
     public static DateTime GetNistTime() {
         DateTime dateTime = DateTime.MaxValue;
 
-        HttpWebRequest request = (HttpWebRequest) WebRequest.Create("http://nist.time.gov/actualtime.cgi?lzbc=siqm9b");
+        HttpWebRequest request = (HttpWebRequest) WebRequest.Create(timeServerUrl);
 
         request.Method = "GET";
         request.Accept = "text/html, application/xhtml+xml, */*";

@@ -2,6 +2,14 @@ using UnityEngine;
 using System.Collections.Generic;
 using System;
 
+public class ScreenBorder
+{
+	public float minX;
+	public float maxX;
+	public float minY;
+	public float maxY;
+}
+
 public class Point
 {
 	public int i;
@@ -155,7 +163,7 @@ public class Player : MonoBehaviour
 	}
 
 	protected bool isActive;
-	public void killMyself ()
+	public virtual void killMyself ()
 	{
 		// Mission totals are read before releaseGrids, which empties base_grids.
 		mission_base_grid_count = base_grids.Count;

@@ -2,6 +2,11 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 
+public enum SkinType
+{
+    MONEY
+}
+
 [Serializable]
 public class Skin
 {
