@@ -63,6 +63,9 @@ public class MissionTests
         Launch.Again();
         Assert.Equal("Own 100 cells", Launch.Text("MissionText").text);
         Assert.Equal("Mission", ButtonText);
+
+        Completed(3, 25);
+        Assert.False(Launch.Again().ui.missionBtn.activeSelf);
     }
 
     [Fact]

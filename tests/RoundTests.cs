@@ -40,6 +40,21 @@ public class RoundTests
     }
 
     [Fact]
+    public void TheFillFindsTheCellInsideARingOfNeighboursOnEvenAndOddRows()
+    {
+        Launch.Fresh();
+        GridProperties[,] map = HexMap.Instance.map;
+        foreach (int j in new[] { 30, 31 })
+        {
+            int side = j % 2 == 0 ? -1 : 1;
+            List<GridProperties> ring = new List<GridProperties> {
+                map[19, j], map[21, j], map[20, j - 1], map[20 + side, j - 1], map[20, j + 1], map[20 + side, j + 1] };
+            List<Point> inside = PathManager.getPointToFill(ring);
+            Assert.Equal((20, j), (inside.Single().i, inside.Single().j));
+        }
+    }
+
+    [Fact]
     public void PlayGivesTheUserA37CellBaseTheCameraAndTheTypedName()
     {
         GameScene scene = Launch.Fresh();
@@ -70,6 +85,7 @@ public class RoundTests
         scene.Click("Play");
         Assert.True(scene.player.direction.x > 0.99f);
         scene.Drag(150, 400);
+        Assert.Equal(new Vector3(150, 250, 0), GameObject.Find("JoystickKnob").transform.position);
         scene.Run(0.5f);
         Assert.True(scene.player.direction.y > 0.99f);
     }
