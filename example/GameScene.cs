@@ -18,7 +18,6 @@ public class GameScene
     public readonly GameManager game;
     public readonly Player player;
     public readonly UIManager ui;
-    public readonly MissionManager missions;
     public readonly List<SkinGridItem> skinItems = new List<SkinGridItem>();
     public readonly AdvertisementManager ads;
     readonly MoveJoystick joystick;
@@ -70,8 +69,7 @@ public class GameScene
         GameObject complete = ui.missionCompletePopUp = Panel("MissionCompletePopUp", false);
         ui.missionCompleteTxt = Make<Text>("MissionCompleteText", complete);
         Tap("CloseMissionComplete", () => complete.SetActive(false), complete);
-        missions = Make<MissionManager>("MissionManager");
-        missions.missionList = new List<Mission> {
+        Make<MissionManager>("MissionManager").missionList = new List<Mission> {
             new Mission { type = MissionType.KillPlayer, targetValue = 1, missionString = "Cut 1 player's trail" },
             new Mission { type = MissionType.BaseScore, targetValue = 100, missionString = "Own 100 cells" },
             new Mission { type = MissionType.StayOnAir, targetValue = 20000, missionString = "Stay 20 seconds out of your base" },

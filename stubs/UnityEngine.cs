@@ -211,7 +211,7 @@ namespace UnityEngine
         static readonly List<Routine> routines = new List<Routine>();
         static readonly Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
         public static readonly List<Exception> errors = new List<Exception>();
-        public static int frameCount { get; private set; }
+        static int frameCount;
 
         class Routine { public MonoBehaviour owner; public IEnumerator steps; public int frame; public bool endOfFrame; }
 

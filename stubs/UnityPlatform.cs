@@ -15,7 +15,7 @@ namespace UnityEngine
         public static void Log(object message) => Console.WriteLine(message);
     }
 
-    public enum RuntimePlatform { OSXPlayer, WindowsPlayer, IPhonePlayer, Android, LinuxPlayer }
+    public enum RuntimePlatform { OSXPlayer, WindowsPlayer, IPhonePlayer, LinuxPlayer }
 
     public static class Application
     {
@@ -125,10 +125,9 @@ namespace UnityEngine
 
     public class Sprite : Object
     {
-        public Texture2D texture;
         public Rect rect;
 
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { texture = texture, rect = rect };
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { rect = rect };
     }
 
     [AttributeUsage(AttributeTargets.Field)]

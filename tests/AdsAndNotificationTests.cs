@@ -1,7 +1,5 @@
 using System;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using Stubs;
 using UnityEngine;
 using Xunit;
@@ -36,13 +34,9 @@ public class AdsAndNotificationTests
         string folder = Path.Combine(Path.GetTempPath(), "ad-off-" + Guid.NewGuid());
         Directory.CreateDirectory(folder);
         File.WriteAllText(Path.Combine(folder, "ad.json"), File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "adserver", "ad.json")).Replace("\"true\"", "\"false\""));
-        TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        string closed = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
 
         using (AdServer off = new AdServer(folder))
-            foreach (string server in new[] { off.Url, closed })
+            foreach (string server in new[] { off.Url, Launch.ClosedPort() })
             {
                 GameScene scene = Launch.Fresh(server);
                 Assert.True(scene.ads.isShown);

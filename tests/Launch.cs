@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using Stubs;
 using UnityEngine;
 using Xunit;
@@ -74,6 +76,16 @@ static class Launch
         scene.player.transform.position = Centre(ai.on_air_grids[1]);
         scene.Run(1 / 60f);
         return ai;
+    }
+
+    /// <summary>An address on this machine where nothing listens.</summary>
+    public static string ClosedPort()
+    {
+        TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+        probe.Start();
+        string url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        return url;
     }
 
     public static UnityEngine.UI.Text Text(string name) =>

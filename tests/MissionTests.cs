@@ -1,7 +1,4 @@
 using System;
-using System.Net;
-using System.Net.Sockets;
-using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -71,13 +68,8 @@ public class MissionTests
     [Fact]
     public void WithoutTheTimeServerTheButtonSaysNoInternetUntilAResumeFindsItAgain()
     {
-        TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        string closed = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
-        probe.Stop();
-
         GameScene scene = Launch.Fresh();
-        MissionManager.timeServerUrl = closed;
+        MissionManager.timeServerUrl = Launch.ClosedPort();
         scene.Run(1 / 60f);
         Engine.Pause(true);
         Engine.Pause(false);
