@@ -217,14 +217,18 @@ public class RoundTests
     {
         GameScene scene = Launch.Fresh();
         Launch.AiOff(scene);
+        scene.Type("Zeynep");
         scene.Click("Play");
+        // Cut back to 7-cell bases, every AI player scores less than the user's 37 cells.
+        foreach (Player ai in scene.game.aiPlayerList) scene.game.killPlayer(99, ai.PLAYER_ID);
         scene.Run(0.9f);
         Assert.Equal("", Launch.Text("GameScore").text);
         scene.Run(0.2f);
-        List<string> expected = scene.game.aiPlayerList.Select(p => p.getBaseScore()).Concat(new[] { 37 })
-            .OrderByDescending(s => s).Take(5).Select(s => s.ToString()).ToList();
         string[] lines = Launch.Text("LeaderList").text.Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
-        Assert.Equal(expected, lines.Select(l => l.EndsWith("</color>") ? "37" : l.Split(' ').Last()).ToList());
+        Assert.Equal(5, lines.Length);
+        Assert.Equal("<color=#DE4D4EFF>Zeynep</color>", lines[0]);
+        IEnumerable<int> top = scene.game.aiPlayerList.Select(p => p.getBaseScore()).OrderByDescending(s => s).Take(4);
+        Assert.Equal(top, lines.Skip(1).Select(l => int.Parse(l.Split(' ').Last())));
         Assert.Equal("Score\n37", Launch.Text("GameScore").text);
     }
 
