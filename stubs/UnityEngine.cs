@@ -21,18 +21,17 @@ namespace UnityEngine
         public override bool Equals(object other) => ReferenceEquals(this, other);
         public override int GetHashCode() => base.GetHashCode();
 
-        public static T Instantiate<T>(T original) where T : Object
-        {
-            GameObject source = original as GameObject ?? ((Component)(object)original).gameObject;
-            return Instantiate(original, source.transform.position, Quaternion.identity);
-        }
+        static GameObject SourceOf(Object original) => original as GameObject ?? ((Component)original).gameObject;
+
+        public static T Instantiate<T>(T original) where T : Object =>
+            Instantiate(original, SourceOf(original).transform.position, Quaternion.identity);
 
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
         {
-            GameObject source = original as GameObject ?? ((Component)(object)original).gameObject;
+            GameObject source = SourceOf(original);
             GameObject copy = source.Clone(position);
             if (original is GameObject) return copy as T;
-            return copy.components[source.components.IndexOf((Component)(object)original)] as T;
+            return copy.components[source.components.IndexOf((Component)(Object)original)] as T;
         }
 
         public static void Destroy(Object obj)
