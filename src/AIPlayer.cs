@@ -54,6 +54,7 @@ public class AIPlayer : Player {
 		previousGp = null;
 		nextGp = null;
 		enteredGp = null;
+		initAI();
 		releaseGrids();			
 		prepareBase (false);
 		DeactivateTrail();
@@ -95,7 +96,8 @@ public class AIPlayer : Player {
 				}
 			}
 			
-			if(previousGp!=enteredGp || enteredGp==nextGp){
+			// Steps between its own base cells don't put the AI on air.
+			if((previousGp!=enteredGp || enteredGp==nextGp) && !(enteredGp!=null && enteredGp.isInBase && enteredGp.playerId==PLAYER_ID)){
 				ON_AIR=true;
 				ActivateTrail();
 			}
@@ -741,8 +743,7 @@ public class AIPlayer : Player {
 	}
 	
 	/// <summary>
-	/// Clamps the result to at least 1. The upper clamp allows MAP_SIZE-1, which is the fatal edge
-	/// cell.
+	/// Clamps the result to 1..MAP_SIZE-2, inside the fatal edge cells.
 	/// </summary>
 	private GridProperties getGridAtGivenProperties(GridProperties g1, Direction direction, int distance){
 		int i = g1.point.i;
@@ -754,10 +755,10 @@ public class AIPlayer : Player {
 			if(i<1) i=1;
 		}else if(direction == Direction.RIGHT){
 			i = g1.point.i+distance;
-			if(i >=HexMap.Instance.MAP_SIZE-1 ) i=HexMap.Instance.MAP_SIZE-1;
+			if(i >=HexMap.Instance.MAP_SIZE-1 ) i=HexMap.Instance.MAP_SIZE-2;
 		}else if(direction == Direction.UP){
 			j = g1.point.j+distance;
-			if(j>=HexMap.Instance.MAP_SIZE-1 ) j=HexMap.Instance.MAP_SIZE-1;
+			if(j>=HexMap.Instance.MAP_SIZE-1 ) j=HexMap.Instance.MAP_SIZE-2;
 		}else if(direction == Direction.DOWN){
 			j = g1.point.j-distance;
 			if(j<1) j=1;

@@ -131,6 +131,8 @@ public class AdvertisementManager : MonoBehaviour
 		sprite = Sprite.Create(picture, new Rect(0, 0, picture.width, picture.height), new Vector2(0.5f, 0.5f));
 		image.sprite = sprite;
 		inView = true;
+		// A second showing replaces the click listener, so one click opens the link once.
+		image.GetComponent<Button>().onClick.RemoveAllListeners();
 		image.GetComponent<Button>().onClick.AddListener(() =>
 		{
 			inView = false;

@@ -77,6 +77,8 @@ public class HexMap : MonoBehaviour
 
                 //create a gameobject at the position provided from before
                 Transform myTransform = Instantiate(spawnThis, position, Quaternion.identity) as Transform;
+                // Held under the map, so the cells outlive a scene reload as the map does.
+                myTransform.parent = transform;
                 GameObject myHexagon = myTransform.gameObject;
 
                 GridProperties cellMap = new GridProperties();
@@ -237,11 +239,10 @@ public class HexMap : MonoBehaviour
 		int xMax = iIndex + minDistance;
 		int yMax = jIndex + minDistance;
 
-		// The upper bounds are exclusive, so with minDistance 2 the rows and columns checked run
-		// from centre-2 to centre+1.
-		for (int i = xMin; i < xMax; i++)
+		// With minDistance 2 the rows and columns checked run from centre-2 to centre+2.
+		for (int i = xMin; i <= xMax; i++)
 		{
-			for (int j = yMin; j < yMax; j++)
+			for (int j = yMin; j <= yMax; j++)
 			{
 				if (map[i,j].playerId != -1)
 				{

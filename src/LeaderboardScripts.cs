@@ -59,6 +59,7 @@ public class LeaderboardManager : MonoBehaviour {
             playerList[playerList.Count - 1].score    = GameManager.Instance.myPlayer.getBaseScore();
             playerList[playerList.Count - 1].isPlayer = true;
             playerList.Sort();
+            playerRank = playerList.FindIndex(p => p.isPlayer) + 1;
             for (int i = 0; i < 5; i++) {
                 if (playerList[i].isPlayer) {
                     sb.AppendLine("<color=#DE4D4EFF>" + playerList[i].username + "</color>");

@@ -84,6 +84,10 @@ public class MissionManager : MonoBehaviour {
             UIManager.instance.missionBtnTimerTxt.text = timeTXT;
             UIManager.instance.missionNewTimerTxt.text = timeTXT;
             remainingTimeForNextMission -= Time.deltaTime;
+            if (remainingTimeForNextMission <= 0) {
+                // The day is over: the time server is asked again, as on a resume.
+                OnApplicationPause(false);
+            }
             UIManager.instance.missionBtn.GetComponent<Button>().interactable = true;
             this.missionBtnInteractable = true;
         } else {
@@ -183,11 +187,11 @@ public class MissionManager : MonoBehaviour {
         request.ContentType = "application/x-www-form-urlencoded";
         request.CachePolicy = new System.Net.Cache.RequestCachePolicy(System.Net.Cache.RequestCacheLevel.NoCacheNoStore);
 
-        HttpWebResponse response = (HttpWebResponse) request.GetResponse();
+        using HttpWebResponse response = (HttpWebResponse) request.GetResponse();
 
 
         if (response.StatusCode == HttpStatusCode.OK) {
-            StreamReader stream = new StreamReader(response.GetResponseStream());
+            using StreamReader stream = new StreamReader(response.GetResponseStream());
             string       html   = stream.ReadToEnd();
             string       time   = Regex.Match(html, @"(?<=\btime="")[^""]*").Value;
             double       milliseconds

@@ -527,8 +527,8 @@ public class Player : MonoBehaviour
 	}
 
 	protected void DeactivateTrail () {
-		// Adds the milliseconds since the last ActivateTrail.
-		mission_total_on_air_time += (int) (DateTime.Now - trail_active_start_time).TotalMilliseconds;
+		// Adds the milliseconds since the last ActivateTrail, if the trail is still out.
+		if (_trail.enabled) mission_total_on_air_time += (int) (DateTime.Now - trail_active_start_time).TotalMilliseconds;
 		_trail.Clear ();
 		_trail.enabled = false;
 	}

@@ -31,6 +31,7 @@ namespace UnityEngine.UI
         {
             readonly List<Action> listeners = new List<Action>();
             public void AddListener(Action call) => listeners.Add(call);
+            public void RemoveAllListeners() => listeners.Clear();
             public void Invoke() => listeners.ForEach(l => l());
         }
     }

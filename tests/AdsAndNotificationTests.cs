@@ -19,7 +19,9 @@ public class AdsAndNotificationTests
         Assert.Equal(187.5f, size.y, 3);
         Assert.Equal("Play Tile Rush", Launch.Text("MiniIconText").text);
 
-        Assert.Contains(AdUrl, Launch.Output(() => Assert.True(scene.Click("AdBanner"))));
+        // Shown once more, one click still opens the link once.
+        scene.ads.ShowAd();
+        Assert.Equal(AdUrl, Launch.Output(() => Assert.True(scene.Click("AdBanner"))).Trim());
         Assert.False(scene.ads.parent.activeSelf);
         Assert.Contains(AdUrl, Launch.Output(() => Assert.True(scene.Click("MiniIcon"))));
 

@@ -1,4 +1,5 @@
 using System;
+using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -60,6 +61,15 @@ public class MissionTests
         Launch.Again();
         Assert.Equal("Own 100 cells", Launch.Text("MissionText").text);
         Assert.Equal("Mission", ButtonText);
+
+        // The countdown runs out during play: the next mission opens then.
+        Completed(1, 24 - 3 / 3600.0);
+        GameScene scene = Launch.Again();
+        Assert.Matches("^00h:00m:0[0-3]s$", ButtonText);
+        Thread.Sleep(3500);
+        scene.Run(3.5f);
+        Assert.Equal("Mission", ButtonText);
+        Assert.Equal("Stay 20 seconds out of your base", Launch.Text("MissionText").text);
 
         Completed(3, 25);
         Assert.False(Launch.Again().ui.missionBtn.activeSelf);

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -158,6 +159,26 @@ public class RoundTests
         Assert.Empty(ai.on_air_grids);
         Assert.Equal(1, scene.player.mission_killedAiCount);
         Assert.Equal(GameState.InGame, scene.game.gameState);
+
+        // The new life plans one fresh loop of four waypoints from the new base.
+        var route = (List<GridProperties>)typeof(AIPlayer).GetField("travelList", Private).GetValue(ai);
+        for (int i = 0; i < 60 && route.Count == 0; i++) scene.Run(1 / 60f);
+        Assert.Equal(4, route.Count);
+        Assert.Contains(route.Last(), ai.base_grids);
+    }
+
+    const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Instance;
+
+    [Fact]
+    public void AnAiWaypointPastTheRightOrTopEdgeStopsShortOfTheFatalRing()
+    {
+        AIPlayer ai = (AIPlayer)Launch.Fresh().game.aiPlayerList[0];
+        MethodInfo waypoint = typeof(AIPlayer).GetMethod("getGridAtGivenProperties", Private);
+        GridProperties[,] map = HexMap.Instance.map;
+        var right = (GridProperties)waypoint.Invoke(ai, new object[] { map[76, 40], Direction.RIGHT, 5 });
+        var up = (GridProperties)waypoint.Invoke(ai, new object[] { map[40, 76], Direction.UP, 5 });
+        Assert.Equal((78, 40), (right.point.i, right.point.j));
+        Assert.Equal((40, 78), (up.point.i, up.point.j));
     }
 
     [Fact]
