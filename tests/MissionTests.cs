@@ -1,5 +1,4 @@
 using System;
-using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -66,8 +65,7 @@ public class MissionTests
         Completed(1, 24 - 3 / 3600.0);
         GameScene scene = Launch.Again();
         Assert.Matches("^00h:00m:0[0-3]s$", ButtonText);
-        Thread.Sleep(3500);
-        scene.Run(3.5f);
+        scene.Run(3.5f, true);
         Assert.Equal("Mission", ButtonText);
         Assert.Equal("Stay 20 seconds out of your base", Launch.Text("MissionText").text);
 
