@@ -77,7 +77,7 @@ public class Player : MonoBehaviour
 	protected List<Vector3> onairVectors = new List<Vector3>();
 	protected Point center_of_base;
 	protected bool ON_AIR;
-	protected GridProperties q;//previus territoy we're in
+	protected GridProperties previousGrid;//previus territoy we're in
 
 	void Start ()
 	{
@@ -172,8 +172,8 @@ public class Player : MonoBehaviour
 		DeactivateTrail ();
 		readyForFirstTime = false;
 		ON_AIR = false;
-		// Resetting q and ON_AIR lets the next spawn start as if inside its base.
-		q = null;
+		// Resetting previousGrid and ON_AIR lets the next spawn start as if inside its base.
+		previousGrid = null;
 		releaseGrids ();
 		endGame ();
 	}
@@ -336,7 +336,7 @@ public class Player : MonoBehaviour
 			}
 		}
 		if (gp != null) {//if obstracle layer doesnt return null
-			if (this.q != null && this.q != gp) {//fix crash while being ON_AIR
+			if (this.previousGrid != null && this.previousGrid != gp) {//fix crash while being ON_AIR
 				// Checked only on entering a new cell: coming within 0.1 units of the centre of
 				// one's own trail cell is death.
 				foreach (var grid in on_air_grids) {
@@ -353,7 +353,7 @@ public class Player : MonoBehaviour
 			} else if (!this.ON_AIR && !gp.isInBase && gp.playerId != -1 && gp.playerId != PLAYER_ID) {//player is stepping on another player's path, kill it
 				GameManager.Instance.killPlayer (PLAYER_ID, gp.playerId);
 				this.mission_killedAiCount++;
-			} else if (!this.ON_AIR && q != null && this.q.isInBase && (gp.playerId == -1 ||
+			} else if (!this.ON_AIR && previousGrid != null && this.previousGrid.isInBase && (gp.playerId == -1 ||
 				   (!gp.isInBase && gp.playerId == PLAYER_ID) || (gp.playerId != PLAYER_ID)
 				   )) {//base to where it user is not ..both outside base or neutral
 				// Leaving the base: the cell's former owner and base flag are saved before being
@@ -371,14 +371,14 @@ public class Player : MonoBehaviour
 				this.on_air_grids.Add (gp);
 				this.ON_AIR = true;
 				ActivateTrail ();
-			} else if (this.ON_AIR && q != null && gp.isInBase && gp.playerId == PLAYER_ID) {
+			} else if (this.ON_AIR && previousGrid != null && gp.isInBase && gp.playerId == PLAYER_ID) {
 				//BASE
 				this.ON_AIR = false;
 				gp.playerId = PLAYER_ID;
 				// The loop is closed. The trail lists are emptied only after the fill has read
 				// them.
 				runFillingAlgorithm ();
-				q = gp;
+				previousGrid = gp;
 				on_air_grids.Clear ();
 				onairVectors.Clear ();
 
@@ -419,7 +419,7 @@ public class Player : MonoBehaviour
 					this.ON_AIR = true;
 				}
 			}
-			q = gp;
+			previousGrid = gp;
 		}
 
 	}
