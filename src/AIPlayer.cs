@@ -81,7 +81,7 @@ public class AIPlayer : Player {
 			
 			// The position is sampled every 10th frame, not every frame, which keeps the
 			// self-crossing check short. Crossings finer than that spacing aren't seen.
-			if(FRAME_COUNT%10==0){
+			if(FRAME_COUNT%FRAME_SAVE_COUNT==0){
 				onairVectors.Add(_transform.position);
 			}
 				
@@ -115,8 +115,7 @@ public class AIPlayer : Player {
 					// Segments that share an endpoint with the newest segment always touch it, so
 					// they are skipped to avoid a false self-kill.
 					if(pathCurrent !=enterLast && pathLast!=enterCurrent){
-						bool mbool = lineSegmentIntersection(pathLast,pathCurrent,enterLast,enterCurrent);
-						if(mbool){
+						if(lineSegmentIntersection(pathLast,pathCurrent,enterLast,enterCurrent)){
 							killMyself();
 							return;
 						}
@@ -181,17 +180,17 @@ public class AIPlayer : Player {
 					GameManager.Instance.killPlayer(PLAYER_ID,enteredGp.playerId);
 					if(aiMode == AIMode.RETURNINGBASE) return;
 					aiMode = AIMode.RETURNINGBASE;
-					GridProperties ms = getNearestGridAtBase(enteredGp);
+					GridProperties nearestBaseGrid = getNearestGridAtBase(enteredGp);
 					// A null result means base_grids is empty: with no base to return to, the AI
 					// dies.
-					if(ms==null){
+					if(nearestBaseGrid==null){
 						killMyself ();
 						return;
 					}
 					
 					travelList.Clear();
 					currentTravelIndex=0;
-					travelList.Add(ms);
+					travelList.Add(nearestBaseGrid);
 					previousGp = enteredGp;
 					nextGp = travelList[0];
 					return;
@@ -583,8 +582,6 @@ public class AIPlayer : Player {
 	/// within range/2, so within 3 for range 6, using integer division.
 	/// </summary>
 	private GridProperties getGridToKill(GridProperties g1, int range){
-		GridProperties toReturn = null;
-		
 		int lowerI = Mathf.Max(g1.point.i - range,2);
 		int higherI = Mathf.Min(g1.point.i + range, HexMap.Instance.MAP_SIZE-2);
 		int lowerJ = Mathf.Max(g1.point.j - range,2);
@@ -609,7 +606,7 @@ public class AIPlayer : Player {
 			}
 		}
 		
-		return toReturn;
+		return null;
 	}
 	
 	/// <summary>
@@ -617,8 +614,6 @@ public class AIPlayer : Player {
 	/// within range/2.
 	/// </summary>
 	private GridProperties getIfSomeoneInMyBase(GridProperties g1, int range){
-		GridProperties toReturn = null;
-		
 		foreach(GridProperties gp in base_grids){
 			
 			int xdist = Mathf.Abs(g1.point.i-gp.point.i);
@@ -637,7 +632,7 @@ public class AIPlayer : Player {
 			
 		}
 		
-		return toReturn;
+		return null;
 	}
 	
 	private List<GridProperties> getPointsBetweenGrids(GridProperties g1, Direction firstDirection,int distance){
@@ -795,22 +790,22 @@ public class AIPlayer : Player {
 	/// </summary>
 	private Direction getRandomDirection(GridProperties currentGp){
 		if(currentGp.point.i<=1){
-			List<Direction> ms = new List<Direction>{Direction.RIGHT,Direction.UP,Direction.DOWN};
-			return ms[Random.Range(0,3)];
+			List<Direction> directions = new List<Direction>{Direction.RIGHT,Direction.UP,Direction.DOWN};
+			return directions[Random.Range(0,3)];
 		}else if(currentGp.point.i>=HexMap.Instance.MAP_SIZE-1){
 			
-			List<Direction> ms = new List<Direction>{Direction.LEFT,Direction.UP,Direction.DOWN};
-			return ms[Random.Range(0,3)];
+			List<Direction> directions = new List<Direction>{Direction.LEFT,Direction.UP,Direction.DOWN};
+			return directions[Random.Range(0,3)];
 		}else if(currentGp.point.j<=1){
-			List<Direction> ms = new List<Direction>{Direction.LEFT,Direction.RIGHT,Direction.UP};
-			return ms[Random.Range(0,3)];
+			List<Direction> directions = new List<Direction>{Direction.LEFT,Direction.RIGHT,Direction.UP};
+			return directions[Random.Range(0,3)];
 		}else if(currentGp.point.j>=HexMap.Instance.MAP_SIZE-1){			
-			List<Direction> ms = new List<Direction>{Direction.LEFT,Direction.RIGHT,Direction.DOWN};
-			return ms[Random.Range(0,3)];
+			List<Direction> directions = new List<Direction>{Direction.LEFT,Direction.RIGHT,Direction.DOWN};
+			return directions[Random.Range(0,3)];
 		}
 		
-		List<Direction> ms1 = new List<Direction>{Direction.LEFT,Direction.RIGHT,Direction.UP,Direction.DOWN};
-		return ms1[Random.Range(0,4)];
+		List<Direction> allDirections = new List<Direction>{Direction.LEFT,Direction.RIGHT,Direction.UP,Direction.DOWN};
+		return allDirections[Random.Range(0,4)];
 	}
 
 	private Direction getOppositeOfDirection(Direction direction){
