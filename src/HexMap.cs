@@ -76,7 +76,7 @@ public class HexMap : MonoBehaviour
 
 
                 //create a gameobject at the position provided from before
-                Transform myTransform = Instantiate(spawnThis, position, Quaternion.identity) as Transform;
+                Transform myTransform = Instantiate(spawnThis, position, Quaternion.identity);
                 // Held under the map, so the cells outlive a scene reload as the map does.
                 myTransform.parent = transform;
                 GameObject myHexagon = myTransform.gameObject;
@@ -134,10 +134,10 @@ public class HexMap : MonoBehaviour
         // counts as index 79.
         if (indexes.x >= 0 && (int)indexes.x < MAP_SIZE && indexes.y >= 0 && (int)indexes.y < MAP_SIZE)
         {
-                GridProperties return_ = map[(int)indexes.x, (int)indexes.y];
-                if (return_ != null && true)
+                GridProperties cell = map[(int)indexes.x, (int)indexes.y];
+                if (cell != null)
                 {
-                    return return_;
+                    return cell;
                 }
         }
         Debug.Log(" $$$ Returning null. WRONG");
@@ -366,7 +366,7 @@ public class HexMap : MonoBehaviour
     {
         List<GridProperties> fillWithStartingBase = new List<GridProperties>();
         int MIN_RADIAL = 5;
-        if (isMyPlayer == true)
+        if (isMyPlayer)
         {
             MIN_RADIAL = 6;
         }

@@ -23,20 +23,20 @@ public class MoveJoystick : MonoBehaviour , IPointerUpHandler, IDragHandler, IPo
     void MyUpdate(PointerEventData data)
     {
         Vector2 position = data.position;
-        Vector2 direction_ = (Vector2)buttonBack.transform.position;
-        Vector2 temp = position - direction_;
+        Vector2 backCenter = buttonBack.transform.position;
+        Vector2 offset = position - backCenter;
 
         // At zero offset normalized has no direction, so direction and angle keep their previous
         // values.
-        if (temp.sqrMagnitude > 0.0f)
+        if (offset.sqrMagnitude > 0.0f)
         {
-            if (temp.magnitude > movementRange)
+            if (offset.magnitude > movementRange)
             {
-                position = direction_ + temp.normalized * movementRange;
+                position = backCenter + offset.normalized * movementRange;
             }
 
             this.buttonKnob.transform.position = position;
-            MoveJoystick.direction = temp.normalized;
+            MoveJoystick.direction = offset.normalized;
             // Angle is in degrees from -180 to 180, with 0 pointing right.
             angle = Mathf.Atan2(direction.y, direction.x) * Mathf.Rad2Deg;
         }

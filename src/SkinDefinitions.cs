@@ -38,7 +38,7 @@ public class SkinGridItem : MonoBehaviour
         Sprite sprite = skin.sprite;
         skinShadow.sprite = sprite;
         skinImage.sprite = sprite;
-        progresTurboTime.fillAmount = skin.turboDuration / (float)10;
+        progresTurboTime.fillAmount = skin.turboDuration / 10f;
         progresReload.fillAmount = 1 - (0.03f * (skin.turboReLoad - 30));
         SetButtons();
     }
