@@ -115,27 +115,26 @@ public class MissionManager : MonoBehaviour {
         if (lastMissionCompletedTime == null || lastMissionCompletedTime.Length == 0) {
             return false;
         }
-        long temp = Convert.ToInt64(lastMissionCompletedTime);
-        DateTime lastMissionCompletedDateTime = DateTime.FromBinary(temp);
+        DateTime lastMissionCompletedDateTime = DateTime.FromBinary(Convert.ToInt64(lastMissionCompletedTime));
         
         DateTime serverDateTime = DateTime.MaxValue;
 
-        bool wasExceptionExist = false;
+        bool isServerTimeRead = false;
 
          
 
         IAsyncResult asyncResult = new Action(delegate {
             serverDateTime = MissionManager.GetNistTime();
         }).BeginInvoke(null, null);
-        if (asyncResult.AsyncWaitHandle.WaitOne((int)2000)) {
+        if (asyncResult.AsyncWaitHandle.WaitOne(2000)) {
             lastReadServerDateTime = serverDateTime;
-            wasExceptionExist      = true;
+            isServerTimeRead       = true;
         } else {
-            wasExceptionExist = false;
+            isServerTimeRead = false;
             remainingTimeForNextMission = -1.0f;
         }
 
-        if (!wasExceptionExist || lastReadServerDateTime == DateTime.MaxValue) {
+        if (!isServerTimeRead || lastReadServerDateTime == DateTime.MaxValue) {
             remainingTimeForNextMission = -1;
             return false;
         }
@@ -166,7 +165,7 @@ public class MissionManager : MonoBehaviour {
             DateTime lastMissionCompletedTime = 
                 DateTime.FromBinary(Convert.ToInt64(this.lastMissionCompletedTime));
 
-            if (lastMissionCompletedTime.Equals(DateTime.MaxValue) || !wasExceptionExist) {
+            if (lastMissionCompletedTime.Equals(DateTime.MaxValue) || !isServerTimeRead) {
                 remainingTimeForNextMission = -1;
             } else {
                 remainingTimeForNextMission =(float) ((lastMissionCompletedTime.AddDays(1)) - serverDateTime).TotalSeconds;
