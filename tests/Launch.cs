@@ -61,6 +61,16 @@ static class Launch
         Steer(scene, 0, -1, 1.2f);
     }
 
+    /// <summary>Runs the game with the player put back on a cell of its base before each frame.</summary>
+    public static void Hold(GameScene scene, float seconds)
+    {
+        for (int frame = 0; frame < Math.Round(seconds * 60); frame++)
+        {
+            scene.player.transform.position = Centre(scene.player.base_grids[0]);
+            scene.Run(1 / 60f);
+        }
+    }
+
     public static Vector3 Centre(GridProperties cell) =>
         HexMap.Instance.HexOffset(cell.point.i - HexMap.Instance.MAP_SIZE / 2, cell.point.j - HexMap.Instance.MAP_SIZE / 2);
 
@@ -70,7 +80,7 @@ static class Launch
         Player ai = null;
         for (int i = 0; i < 1200 && ai == null; i++)
         {
-            scene.Run(1 / 60f);
+            Hold(scene, 1 / 60f);
             ai = scene.game.aiPlayerList.FirstOrDefault(p => p.on_air_grids.Count > 2);
         }
         scene.player.transform.position = Centre(ai.on_air_grids[1]);

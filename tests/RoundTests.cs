@@ -203,7 +203,7 @@ public class RoundTests
 
     static float Step(GameScene scene)
     {
-        Vector3 before = scene.player.transform.position;
+        Vector3 before = scene.player.transform.position = Launch.Centre(scene.player.base_grids[0]);
         scene.Run(1 / 60f);
         return (scene.player.transform.position - before).magnitude;
     }
@@ -214,17 +214,14 @@ public class RoundTests
         GameScene scene = Launch.Fresh();
         Launch.AiOff(scene);
         scene.Click("Play");
-        // Toward the far corner, so the border is more than the turbo's run away.
-        Vector3 at = scene.player.transform.position;
-        Launch.Steer(scene, at.x < 0 ? 1 : -1, at.y < 0 ? 1 : -1, 0.5f);
         Assert.Equal(4f / 60, Step(scene), 3);
 
         Assert.True(scene.Click("Turbo"));
         Assert.False(scene.Click("Turbo"));
         Assert.Equal(6f / 60, Step(scene), 3);
-        scene.Run(2f + 0.8f * 5 - 0.1f);
+        Launch.Hold(scene, 2f + 0.8f * 5 - 0.1f);
         Assert.Equal(6f / 60, Step(scene), 3);
-        scene.Run(0.1f);
+        Launch.Hold(scene, 0.1f);
         Assert.Equal(4f / 60, Step(scene), 3);
 
         scene.Run(45 - 6.05f - 0.1f);
