@@ -74,7 +74,7 @@ public class AIPlayer : Player {
 			SetPlayerDirection (diff);
 
 			//smooth transition
-			_direction = (_direction + tempDirection * Time.deltaTime * 6).normalized;
+			_direction = (_direction + targetDirection * Time.deltaTime * 6).normalized;
 
 			_transform.position += _direction*Time.deltaTime * speed * _turboSpeed;
 			SetRotation();
@@ -373,7 +373,7 @@ public class AIPlayer : Player {
 				SetPlayerDirection (diff);
 				
 				//smooth transition
-				_direction = (_direction + tempDirection * Time.deltaTime * 6).normalized;
+				_direction = (_direction + targetDirection * Time.deltaTime * 6).normalized;
 			}
 			
 			return;

@@ -43,7 +43,7 @@ public class Player : MonoBehaviour
 	protected Transform cameraTransform;
 	protected TrailRenderer _trail;
 	protected Vector3 _direction = Vector3.right;
-	protected Vector3 tempDirection = Vector3.right;
+	protected Vector3 targetDirection = Vector3.right;
 
 	protected float ForwardAngle;
 	protected float TargetForward;
@@ -55,7 +55,7 @@ public class Player : MonoBehaviour
 	/// </summary>
 	public Vector3 direction {
 		get { return _direction; } 
-		set { tempDirection = value.normalized; }
+		set { targetDirection = value.normalized; }
 	}
 	protected const int FRAME_SAVE_COUNT = 10;
 
@@ -298,7 +298,7 @@ public class Player : MonoBehaviour
 
 		// Blends the target into the current heading, so a reversal takes several frames and the
 		// path curves.
-		_direction = (_direction + tempDirection * Time.deltaTime * 6).normalized;
+		_direction = (_direction + targetDirection * Time.deltaTime * 6).normalized;
 		_transform.position = _transform.position + (_direction * (Time.deltaTime) * speed * _turboSpeed);
 
 		cameraTransform.position = this._transform.position + new Vector3 (0f, 0f, -10f);
